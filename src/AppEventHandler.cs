@@ -418,10 +418,11 @@ public class AppEventHandler : MonoBehaviour
                 EventManager.OnRefundUnlockAll();
             }
 
-            // Only real-money players are restored here; coinsWithRestore players are not checked.
+            // Real-money players and coinsWithRestore players are restored, as registered in
+            // initPurchases.
             for (int i = 0; i < AppEventHandlerData.Instance.playerProducts.Length; i++)
             {
-                if (AppEventHandlerData.Instance.playerProducts[i].prize == AppEventHandlerData.PrizeType.Euros)
+                if (AppEventHandlerData.Instance.playerProducts[i].prize == AppEventHandlerData.PrizeType.Euros || AppEventHandlerData.Instance.playerProducts[i].coinsWithRestore)
                 {
                     if (AlleTro.Bridge.IsProductPurchased(AppEventHandlerData.Instance.playerProducts[i].productId))
                     {
