@@ -201,6 +201,7 @@ public class JobTests : Scene
     public void EscapeAsksToQuitAndYesQuits()
     {
         Start();
+        FrameOf("AdMob Destroy(", 5);
         Database.SaveHighscore(12345);
         Input.keysUp.Add(KeyCode.Escape);
         Assert.True(scene.Frame(1f));
