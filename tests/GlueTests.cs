@@ -3,9 +3,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// One test for each job of the game's glue, through the scene as the example builds it.
+/// One test for each thing the game's glue does, through the scene as the example builds it.
 /// </summary>
-public class JobTests : Scene
+public class GlueTests : Scene
 {
     [Fact]
     public void StartUpSignsInRegistersBillingOnceAndUnlocksFreePlayers()
