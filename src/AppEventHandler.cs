@@ -24,9 +24,9 @@ public class AppEventHandler : MonoBehaviour
     private int maxConnectionAttemps = 3;
 
     /// <summary>
-    /// Gets a value indicating whether this instance is platform (iOS or Android).
+    /// Gets a value indicating whether the game runs on iOS or Android.
     /// </summary>
-    /// <value><c>true</c> if this instance is platform or Android; otherwise, <c>false</c>.</value>
+    /// <value><c>true</c> on iOS or Android; otherwise, <c>false</c>.</value>
     public static bool IsiOSorAndroid
     {
         get
